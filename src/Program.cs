@@ -9,6 +9,7 @@ namespace VSAX3.StaticTest
     {
         static void Main(string[] args)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             XmlDocument xmlreport = new XmlDocument();
             // The report is declared windows-1251, so Save writes it in that encoding.
             xmlreport.LoadXml("<?xml version=\"1.0\" encoding=\"windows-1251\"?><report></report>");

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+
+namespace VSAX3
+{
+    public enum EVsaxValidateType
+    {
+        EV_VALIDATE_ALL,
+        EV_NO_VALIDATE
+    }
+
+    public struct ErrorsStruct
+    {
+        public String XPath;
+        public String ErrorCode;
+        public String ErrorText;
+    }
+
+    public interface IVsaxErrorHandler
+    {
+        List<ErrorsStruct> Errors { get; }
+    }
+
+    // Collects the validation errors that SnpXmlValidatingReader records.
+    public class VsaxErrorHandler : IVsaxErrorHandler
+    {
+        public List<ErrorsStruct> Errors { get; } = new List<ErrorsStruct>();
+    }
+}
