@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 
@@ -17,6 +18,8 @@ namespace VSAX3
         private XmlReader reader;
         // Element names from the root down to the element last read, one per depth.
         private List<String> names = new List<String>();
+        // Events of the current Read(), recorded once the reader stands on the node they belong to.
+        private List<ValidationEventArgs> pending = new List<ValidationEventArgs>();
 
         public void Validate(Stream stream, String documentName, XmlSchemaSet schemas)
         {
@@ -26,28 +29,26 @@ namespace VSAX3
             {
                 settings.ValidationType = ValidationType.Schema;
                 settings.Schemas = schemas;
-                settings.ValidationEventHandler += OnValidationEvent;
+                settings.ValidationEventHandler += (sender, e) => pending.Add(e);
             }
             reader = XmlReader.Create(stream, settings, documentName);
-            while (reader.Read())
+            bool more;
+            do
+            {
+                more = reader.Read();
+                int depth = reader.Depth;
+                if (reader.NodeType == XmlNodeType.Element || reader.NodeType == XmlNodeType.EndElement)
+                    depth++;
                 if (reader.NodeType == XmlNodeType.Element)
                 {
                     names.RemoveRange(reader.Depth, names.Count - reader.Depth);
                     names.Add(reader.Name);
                 }
-        }
-
-        private void OnValidationEvent(object sender, ValidationEventArgs e)
-        {
-            if (ErrorHandler.Errors.Count >= ErrorCounter)
-                return;
-            String xpath = "";
-            for (int i = 0; i < reader.Depth; i++)
-                xpath += "/" + names[i];
-            // The element the reader stands on may not be in names yet.
-            if (reader.NodeType == XmlNodeType.Element || reader.NodeType == XmlNodeType.EndElement)
-                xpath += "/" + reader.Name;
-            ErrorHandler.Errors.Add(new ErrorsStruct { XPath = xpath, ErrorCode = e.Exception.HResult.ToString("X8"), ErrorText = e.Message });
+                foreach (ValidationEventArgs e in pending)
+                    if (ErrorHandler.Errors.Count < ErrorCounter)
+                        ErrorHandler.Errors.Add(new ErrorsStruct { XPath = String.Concat(names.Take(depth).Select(n => "/" + n)), ErrorCode = e.Exception.HResult.ToString("X8"), ErrorText = e.Message });
+                pending.Clear();
+            } while (more);
         }
 
         public void Close()
