@@ -28,7 +28,7 @@ namespace VSAX3.StaticTest
 
             try
             {
-                FileStream reader = new System.IO.FileStream(xmlfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                using FileStream reader = new System.IO.FileStream(xmlfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 XmlSchemaSet schemas = new XmlSchemaSet();
                 // A trailing '+' marks a schema path prefix; the real schema list then comes from
                 // args[5].

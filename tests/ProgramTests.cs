@@ -67,6 +67,8 @@ namespace VSAX3.StaticTest.Tests
             Assert.Equal("fatalerror", fatal.Name);
             Assert.Contains(message, fatal.GetAttribute("message"));
             Assert.NotEmpty(fatal.GetAttribute("source") + fatal.GetAttribute("stacktrace"));
+            if (doc != null)
+                File.Open(dir + "doc.xml", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
     }
 }
