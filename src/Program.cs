@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Xml.Schema;
 using System.Xml;
 
@@ -9,7 +10,7 @@ namespace VSAX3.StaticTest
     {
         static void Main(string[] args)
         {
-            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             XmlDocument xmlreport = new XmlDocument();
             // The report is declared windows-1251, so Save writes it in that encoding.
             xmlreport.LoadXml("<?xml version=\"1.0\" encoding=\"windows-1251\"?><report></report>");
@@ -28,7 +29,7 @@ namespace VSAX3.StaticTest
 
             try
             {
-                using FileStream reader = new System.IO.FileStream(xmlfilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                using FileStream reader = new FileStream(xmlfilename, FileMode.Open, FileAccess.Read);
                 XmlSchemaSet schemas = new XmlSchemaSet();
                 // A trailing '+' marks a schema path prefix; the real schema list then comes from
                 // args[5].
