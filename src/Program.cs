@@ -29,7 +29,7 @@ namespace VSAX3.StaticTest
 
             try
             {
-                using FileStream reader = new FileStream(xmlfilename, FileMode.Open, FileAccess.Read);
+                using FileStream stream = new FileStream(xmlfilename, FileMode.Open, FileAccess.Read);
                 XmlSchemaSet schemas = new XmlSchemaSet();
                 // A trailing '+' marks a schema path prefix; the real schema list then comes from
                 // args[5].
@@ -50,7 +50,7 @@ namespace VSAX3.StaticTest
                 Snap.ValidatingType = validateall ? EVsaxValidateType.EV_VALIDATE_ALL : EVsaxValidateType.EV_NO_VALIDATE;
                 Snap.ErrorCounter = numerrors;
 
-                Snap.Validate(reader, Path.GetFileName(xmlfilename), schemas);
+                Snap.Validate(stream, Path.GetFileName(xmlfilename), schemas);
                 IVsaxErrorHandler xmlErrorHandler = Snap.ErrorHandler;
 
                 foreach (ErrorsStruct err in xmlErrorHandler.Errors)
