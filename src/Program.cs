@@ -35,13 +35,13 @@ namespace VSAX3.StaticTest
                 // args[5].
                 if (schemafile[schemafile.Length - 1] == '+')
                 {
-                    String regschema = schemafile.Substring(0, schemafile.Length - 1);
+                    String schemaprefix = schemafile.Substring(0, schemafile.Length - 1);
                     // args[5] holds namespace;file pairs, e.g. "urn:a;a.xsd;urn:b;b.xsd" adds two
                     // schemas. An odd count throws IndexOutOfRangeException, caught as a fatal
                     // error.
                     string[] schemanames = args[5].Split(';');
                     for (int i = 0; i < schemanames.Length; i += 2)
-                        schemas.Add(schemanames[i], regschema + schemanames[i + 1]);
+                        schemas.Add(schemanames[i], schemaprefix + schemanames[i + 1]);
                 }
                 else
                     schemas.Add("", schemafile);
