@@ -51,9 +51,8 @@ namespace VSAX3.StaticTest
                 Snap.ErrorCounter = numerrors;
 
                 Snap.Validate(stream, Path.GetFileName(xmlfilename), schemas);
-                IVsaxErrorHandler xmlErrorHandler = Snap.ErrorHandler;
 
-                foreach (ErrorsStruct err in xmlErrorHandler.Errors)
+                foreach (ErrorsStruct err in Snap.ErrorHandler.Errors)
                 {
                     XmlElement errelem = xmlreport.CreateElement("error");
 
