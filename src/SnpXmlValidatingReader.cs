@@ -12,7 +12,7 @@ namespace VSAX3
     {
         public EVsaxValidateType ValidatingType { get; set; }
         public UInt16 ErrorCounter { get; set; }
-        public IVsaxErrorHandler ErrorHandler { get; } = new VsaxErrorHandler();
+        public VsaxErrorHandler ErrorHandler { get; } = new VsaxErrorHandler();
 
         private Stream input;
         private XmlReader reader;

@@ -16,13 +16,8 @@ namespace VSAX3
         public String ErrorText;
     }
 
-    public interface IVsaxErrorHandler
-    {
-        List<ErrorsStruct> Errors { get; }
-    }
-
     // Collects the validation errors that SnpXmlValidatingReader records.
-    public class VsaxErrorHandler : IVsaxErrorHandler
+    public class VsaxErrorHandler
     {
         public List<ErrorsStruct> Errors { get; } = new List<ErrorsStruct>();
     }
